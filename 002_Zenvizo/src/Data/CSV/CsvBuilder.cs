@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Data;
+
+namespace Zenvizo.Data.CSV
+{
+    /// <summary>
+    /// Writes a DataTable to a semicolon-separated file. Values are not escaped for semicolons or
+    /// line breaks, so only quoted fields can safely hold them.
+    /// </summary>
+    public static class CsvBuilder
+    {
+        public static void CreateCsvFile(DataTable dt, string filepath)
+        {
+            // Defaults: header row written, trailing nulls dropped, no column quoted.
+            CreateCsvFile(dt, filepath, true, true, null);
+        }
+
+		public static void CreateCsvFile(DataTable dt, string filepath, bool writeHeaders, bool ignoreRightNullValues, string[] quotedFields)
+		{
+			StringBuilder builder = null;
+			// The file is overwritten, not appended, and uses the system ANSI code page rather
+			// than UTF-8.
+			using (StreamWriter writer = new StreamWriter(filepath, false, Encoding.Default))
+			{
+				if (writeHeaders)
+				{
+					builder = new StringBuilder();
+					foreach (DataColumn column in dt.Columns)
+					{
+						builder.AppendFormat("{0}{1}", column.ColumnName, ';');
+					}
+					writer.Write(builder.ToString().TrimEnd(new char[] { ';' }) + "\r\n");
+				}
+				foreach (DataRow row in dt.Rows)
+				{
+					int ignoreRightNullValuesCount = 0;
+					if (ignoreRightNullValues)
+					{
+						// Counts DBNull cells from the right end; the row is cut after the last
+						// non-null value, so rows may have differing field counts.
+						for (int i = row.ItemArray.Length - 1; i >= 0; --i)
+						{
+							object item = row.ItemArray[i];
+							if (item is DBNull)
+							{
+								ignoreRightNullValuesCount = ignoreRightNullValuesCount + 1;
+							}
+							else
+							{
+								break;
+							}
+						}
+					}
+					builder = new StringBuilder();
+					// A row of all nulls gives an empty line, since the count equals the column
+					// count.
+					for (int i = 0; i < row.ItemArray.Length - ignoreRightNullValuesCount; ++i)
+					{
+						object obj = row.ItemArray[i];
+                        string value = null;
+						if (obj is DBNull)
+						{
+							builder.Append(';'.ToString());
+						}
+						else
+						{
+                            // Doubled quotes follow the CSV quoting rule, but the doubling happens
+                            // even in columns that are not quoted.
+                            value = row.ItemArray[i].ToString().Replace('"'.ToString(), '"'.ToString() + '"'.ToString());
+                            string format = "{0}" + ';'.ToString();
+                            if (quotedFields != null)
+                            {
+                                foreach (string field in quotedFields)
+                                {
+                                    // Column names are matched case-insensitively; a duplicate
+                                    // name in quotedFields has no extra effect.
+                                    if ((dt.Columns[i].ColumnName.ToUpper()) == (field.ToUpper()))
+                                        format = '"'.ToString() + "{0}" + '"'.ToString() + ';'.ToString();
+                                }
+                            }
+                            builder.AppendFormat(format, value);
+						}
+					}
+					// Removes the trailing separator, which is a semicolon for both null and
+					// non-null cells.
+					if (builder.Length > 0) builder.Remove(builder.Length - 1, 1);
+					writer.Write(builder.ToString() + "\r\n");
+				}
+			}
+		}
+    }
+}
