@@ -10,11 +10,12 @@ namespace Zenvizo.ContentManagement.CMSManager.Services {
         }
 
         public void Save(string channel, string xml) {
+            // Line endings are first folded to "\n" and then all widened to "\r\n", so mixed
+            // input never yields "\r\r\n". Formatting comes before the file is opened, as opening
+            // it empties it.
+            string output = Framework.XmlUtils.FormatXml(xml).Replace("\r\n", "\n").Replace("\n", "\r\n");
             // The second argument false overwrites the file rather than appending.
             using (StreamWriter writer = new StreamWriter(channel, false)) {
-                // Line endings are first folded to "\n" and then all widened to "\r\n", so mixed
-                // input never yields "\r\r\n".
-                string output = Framework.XmlUtils.FormatXml(xml).Replace("\r\n", "\n").Replace("\n", "\r\n");
                 writer.Write(output);
             }
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Timers;
 using Zenvizo.Configuration;
@@ -26,7 +27,9 @@ namespace Zenvizo.UnifiedLoggingService
         ~LogFileManager()
         {
             timer.Enabled = false;
-            SendEvents();
+            // An exception escaping a finalizer ends the process, and at process exit the remoting
+            // channel may already be gone, so what cannot be sent then is dropped.
+            try { SendEvents(); } catch (Exception) { }
         }
         
         

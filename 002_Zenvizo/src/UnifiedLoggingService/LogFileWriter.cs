@@ -44,9 +44,10 @@ namespace Zenvizo.UnifiedLoggingService
                     }
                     File.Move(logFileName, rollingFileName);
 
-                    // The search runs in the current working directory and counts the active file
-                    // as well, because an empty timestamp also matches the wildcard.
-                    var fileNames = Directory.GetFiles(Environment.CurrentDirectory, fileName.Replace(Settings.DateTimeToken, "*"), SearchOption.TopDirectoryOnly);
+                    // The search runs in the log file's own folder (the name is a full path, which
+                    // a search pattern cannot be) and counts the active file as well, because an
+                    // empty timestamp also matches the wildcard.
+                    var fileNames = Directory.GetFiles(Path.GetDirectoryName(fileName), Path.GetFileName(fileName).Replace(Settings.DateTimeToken, "*"), SearchOption.TopDirectoryOnly);
                     if (fileNames.Length > maxFiles)
                     {
                         // At most one file is removed per roll, and it is the first one in the

@@ -3,7 +3,7 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using Zenvizo.Configuration;
-using ConfigurationFacade;
+using static Zenvizo.ConfigurationFacade;
 
 namespace Zenvizo.UnifiedLoggingService
 {

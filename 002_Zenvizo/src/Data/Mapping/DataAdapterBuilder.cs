@@ -8,7 +8,6 @@ using System.Xml;
 using System.Security.Policy;
 using System.Collections.Generic;
 using System.Data;
-using Zenvizo.Commons.Diagnostics;
 
 namespace Zenvizo.Data.Mapping
 {

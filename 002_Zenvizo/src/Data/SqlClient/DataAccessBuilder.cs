@@ -313,7 +313,7 @@ namespace Zenvizo.Data.SqlClient
         private static Assembly CompileAssembly(string assemblyContent, string[] referencedAssemblies)
         {
             CompilerResults results = null;
-            Zenvizo.Data.SqlClient.Compilation.CompileAssembly(assemblyContent, referencedAssemblies, out results);
+            Zenvizo.Data.Compilation.CompileAssembly(assemblyContent, referencedAssemblies, out results);
             if (results.Errors.Count > 0)
             {
                 StringBuilder sb = new StringBuilder();
