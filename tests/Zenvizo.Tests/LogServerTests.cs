@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 using Zenvizo.UnifiedLoggingService;
@@ -18,7 +16,7 @@ namespace Zenvizo.Tests
         private sealed class LogServer : IDisposable
         {
             private readonly Process process;
-            public readonly int Port = FreePort();
+            public readonly int Port = TestDomain.FreePort();
 
             public LogServer(string unifiedStorageLocation)
             {
@@ -41,15 +39,6 @@ namespace Zenvizo.Tests
                 process.Kill();
                 process.WaitForExit();
             }
-        }
-
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private static string ClientConfig(int port)

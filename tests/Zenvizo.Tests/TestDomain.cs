@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 
 namespace Zenvizo.Tests
 {
@@ -37,6 +39,15 @@ namespace Zenvizo.Tests
         public static void Return(object result)
         {
             AppDomain.CurrentDomain.SetData("result", result);
+        }
+
+        public static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         public static string NewFolder()

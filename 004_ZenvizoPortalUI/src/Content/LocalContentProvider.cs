@@ -60,9 +60,9 @@ namespace Zenvizo.Portal.UI.Content
 
         private static string EnsureInsideSite(string siteFolder, string filePath)
         {
-            // The trailing separator stops a sibling folder such as "site2" from passing the
-            // prefix check for "site".
-            string basePath = Path.GetFullPath(siteFolder).TrimEnd('\\', '/') + "\\";
+            // The trailing separator (the platform's, as GetFullPath gives it) stops a sibling
+            // folder such as "site2" from passing the prefix check for "site".
+            string basePath = Path.GetFullPath(siteFolder).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
             string fullPath = Path.GetFullPath(filePath);
             if (!fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
             {

@@ -82,13 +82,13 @@ namespace Zenvizo.Portal.UI.Controls
 
         private System.Web.UI.Control CreateXmlMenu(string templateFileName, string menuGroup)
         {
-            return CreateXmlMenu(templateFileName, menuGroup, null);
+            return CreateXmlMenu(templateFileName, menuGroup, null, outerXml);
         }
 
-        private System.Web.UI.Control CreateXmlMenu(string templateFileName, string menuGroup, List<XslTransformReader.TransformParameter> parameters)
+        private System.Web.UI.Control CreateXmlMenu(string templateFileName, string menuGroup, List<XslTransformReader.TransformParameter> parameters, string tableOfContentXml)
         {
             XmlDocument xd = new XmlDocument();
-            xd.LoadXml(outerXml);
+            xd.LoadXml(tableOfContentXml);
 
             if (parameters == null) parameters = new List<XslTransformReader.TransformParameter>();
             parameters.Add(new XslTransformReader.TransformParameter("menuRoot", menuGroup));
@@ -138,9 +138,8 @@ namespace Zenvizo.Portal.UI.Controls
             else sb.Append("<toc/>");
             List<XslTransformReader.TransformParameter> parameters = new List<XslTransformReader.TransformParameter>();
             parameters.Add(new XslTransformReader.TransformParameter("location", GlobalConfiguration.SiteConfiguration.ToolBarLocation));
-            // The toolbar transform loads outerXml again, so the reordered XML built above in sb
-            // does not reach the stylesheet.
-            System.Web.UI.Control c = CreateXmlMenu(@"master.toc.toolbar.xslt", GlobalConfiguration.SiteConfiguration.ToolbarGroup, parameters); 
+            // The toolbar transform runs on the reordered XML built above in sb.
+            System.Web.UI.Control c = CreateXmlMenu(@"master.toc.toolbar.xslt", GlobalConfiguration.SiteConfiguration.ToolbarGroup, parameters, sb.ToString()); 
             return c;
         }
 
