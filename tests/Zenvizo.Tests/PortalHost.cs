@@ -42,7 +42,10 @@ namespace Zenvizo.Tests
             return Send(path, null);
         }
 
-        public Response Send(string path, string postedXml)
+        /// <summary>
+        /// Posts postedContent as the form value "content" when it is given.
+        /// </summary>
+        public Response Send(string path, string postedContent)
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(BaseUri + path);
             request.AllowAutoRedirect = false;
@@ -50,12 +53,12 @@ namespace Zenvizo.Tests
             Response response = new Response();
             try
             {
-                if (postedXml != null)
+                if (postedContent != null)
                 {
                     request.Method = "POST";
-                    request.ContentType = "text/xml";
+                    request.ContentType = "application/x-www-form-urlencoded";
                     using (StreamWriter writer = new StreamWriter(request.GetRequestStream()))
-                        writer.Write(postedXml);
+                        writer.Write("content=" + Uri.EscapeDataString(postedContent));
                 }
                 Read((HttpWebResponse)request.GetResponse(), response);
             }

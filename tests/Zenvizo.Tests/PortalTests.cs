@@ -86,6 +86,40 @@ namespace Zenvizo.Tests
         }
 
         [Fact]
+        public void PreviewRendersThePostedDocumentWithComponentsAsPreviews()
+        {
+            string draft = File.ReadAllText(Path.Combine(PortalHost.Folder, "site", "pages", "welcome.xml")).Replace("Welcome to the portal.", "A draft");
+            PortalHost.Response preview = host.Send("library/asmx/Preview.asmx/Render", draft);
+            Assert.Equal(200, preview.Status);
+
+            string body = System.Xml.Linq.XElement.Parse(preview.Body).Value;
+            IndexOf(body, "<form action=\"/library/asmx/Preview.asmx\"");
+            IndexOf(body, "<p>A draft</p><img src=\"/library/aspx/Media.aspx?content=logo.png\" alt=\"Portal logo\" /><div class=\"component-preview\">greeting</div></div></form>");
+            Assert.DoesNotContain("Hello, reader!", body);
+        }
+
+        [Fact]
+        public void MediaComesBackAsTheFileWithinItsChannelOnly()
+        {
+            IndexOf(host.Get(Welcome).Body, "<img src=\"/library/aspx/Media.aspx?content=file%3apages%2flogo.png\" alt=\"Portal logo\" />");
+            byte[] logo = host.GetBytes("library/aspx/Media.aspx?content=file%3apages%2flogo.png");
+            Assert.Equal(File.ReadAllBytes(Path.Combine(PortalHost.Folder, "site", "pages", "logo.png")), logo);
+
+            PortalHost.Response outside = host.Get("library/aspx/Media.aspx?content=file:private/notes.xml");
+            Assert.Equal(500, outside.Status);
+            IndexOf(outside.Body, "Access denied for content key");
+            Assert.Equal(500, host.Get("library/aspx/Media.aspx?content=ftp:pages/logo.png").Status);
+        }
+
+        [Fact]
+        public void RedirectedAddressAnswersWithTheNewOne()
+        {
+            PortalHost.Response moved = host.Get("library/aspx/Content.aspx?content=d1e5a9f0-0000-4000-8000-000000000001");
+            Assert.Equal(302, moved.Status);
+            Assert.Equal(host.BaseUri + News, moved.Location);
+        }
+
+        [Fact]
         public void MenuSectionWritesTheTableOfContentsForm()
         {
             MenuPage page = new MenuPage();

@@ -30,12 +30,12 @@ namespace Zenvizo.Portal.UI.Configuration {
 				XPathNavigator nav = doc.CreateNavigator();
 				XPathNodeIterator redirects = nav.Select("/configuration/redirect");
 				while (redirects.MoveNext()) {
-					string from = redirects.Current.GetAttribute("uri", null);
+					string from = redirects.Current.GetAttribute("uri", "");
 					if (!String.IsNullOrEmpty(from) && from.StartsWith("/")) {
 						from = GlobalConfiguration.SiteBaseUri + from;
 					}
 
-					string to = redirects.Current.GetAttribute("to", null);
+					string to = redirects.Current.GetAttribute("to", "");
 					if (!String.IsNullOrEmpty(to) && to.StartsWith("/")) {
 						to = GlobalConfiguration.SiteBaseUri + to;
 					}

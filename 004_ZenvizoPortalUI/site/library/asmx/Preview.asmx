@@ -1,0 +1,1 @@
+<%@ WebService Class="Zenvizo.Portal.UI.PreviewService" %>
