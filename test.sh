@@ -8,7 +8,7 @@ packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages:
 export MONO_IOMAP=all
 set +e
 mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
-  tests/Zenvizo.Tests/bin/Debug/net48/Zenvizo.Tests.dll -noshadow -parallel none | tee /tmp/zenvizo-tests.log
+  tests/Zenvizo.Tests/bin/Debug/net48/Zenvizo.Tests.dll -noshadow -parallel none "$@" | tee /tmp/zenvizo-tests.log
 status=${PIPESTATUS[0]}
 set -e
 # The runner's totals as a closing line of their own.

@@ -26,8 +26,14 @@ namespace Zenvizo.Tests
             start.RedirectStandardOutput = true;
             process = Process.Start(start);
             process.StandardOutput.ReadLine();
-            for (int i = 0; i < 300 && Get("library/aspx/Content.aspx").Status == 0; i++)
+            for (int i = 0; i < 300 && IsStarting(Get("library/aspx/Content.aspx").Status); i++)
                 Thread.Sleep(200);
+        }
+
+        // No answer yet, or nginx's answer while fastcgi-mono-server4 still starts.
+        private static bool IsStarting(int status)
+        {
+            return status == 0 || status == 502;
         }
 
         public class Response

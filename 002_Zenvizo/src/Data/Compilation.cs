@@ -25,6 +25,8 @@ namespace Zenvizo.Data
             parameters.GenerateExecutable = false;
             // The assembly is built in memory only, with no file written to disk.
             parameters.GenerateInMemory = true;
+            // No warnings: the callers count every entry of the results as a compilation error.
+            parameters.WarningLevel = 0;
 
             foreach (string assembly in referencedAssemblies)
             {
