@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Xunit;
 using Zenvizo.Configuration;
 
@@ -33,6 +34,31 @@ namespace Zenvizo.Tests
             string config = "<configuration>" + SectionDeclaration + "<appSettings><add key=\"zenvizo/eap/configuration\" value=\"" +
                 file.Replace('/', '\\') + "\"/></appSettings><zenvizo><log/></zenvizo></configuration>";
             Assert.Equal("True tcp://localhost:5720/LoggingServer", TestDomain.Run(config, ReadLogSettings));
+        }
+
+        private static void ReadLogSettingsBeforeAndAfterAnEdit()
+        {
+            string file = (string)TestDomain.Argument;
+            string before = ConfigurationWrapper<FrameworkConfiguration, ConfigurationFacade.Settings>.GetCurrent().Configuration.Log.Location;
+            File.WriteAllText(file, File.ReadAllText(file).Replace("6001", "6002"));
+            string after = before;
+            for (int i = 0; i < 50 && after == before; i++)
+            {
+                Thread.Sleep(100);
+                after = ConfigurationWrapper<FrameworkConfiguration, ConfigurationFacade.Settings>.GetCurrent().Configuration.Log.Location;
+            }
+            TestDomain.Return(before + " " + after);
+        }
+
+        [Fact]
+        public void EditOfTheSeparateFileIsReadOnTheNextCall()
+        {
+            string file = Path.Combine(TestDomain.NewFolder(), "zenvizo.config");
+            File.WriteAllText(file, "<configuration>" + SectionDeclaration +
+                "<zenvizo><log location=\"tcp://localhost:6001/LoggingServer\"/></zenvizo></configuration>");
+            string config = "<configuration>" + SectionDeclaration + "<appSettings><add key=\"zenvizo/eap/configuration\" value=\"" +
+                file.Replace('/', '\\') + "\"/></appSettings></configuration>";
+            Assert.Equal("tcp://localhost:6001/LoggingServer tcp://localhost:6002/LoggingServer", TestDomain.Run(config, ReadLogSettingsBeforeAndAfterAnEdit, file));
         }
 
         [Fact]

@@ -24,5 +24,19 @@ namespace Zenvizo.Tests
 
             Assert.Equal("Id;Title;Note\r\n1;\"Say \"\"hi\"\"\";\"a;b\"\r\n2\r\n;;\"last\"\r\n", File.ReadAllText(path));
         }
+
+        [Fact]
+        public void QuotesAreDoubledOnlyInQuotedColumns()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("Quoted", typeof(string));
+            table.Columns.Add("Plain", typeof(string));
+            table.Rows.Add("5\" disk", "5\" disk");
+            string path = Path.Combine(TestDomain.NewFolder(), "export.csv");
+
+            CsvBuilder.CreateCsvFile(table, path, false, false, new[] { "Quoted" });
+
+            Assert.Equal("\"5\"\" disk\";5\" disk\r\n", File.ReadAllText(path));
+        }
     }
 }

@@ -27,6 +27,15 @@ namespace Zenvizo.Tests
         public string NotBound { get; set; }
     }
 
+    [BoundClass]
+    public class BoundArticle
+    {
+        [BoundProperty(DataColumnName = "summary", UseCustomDefaultValue = true, CustomDefaultValue = "n/a")]
+        public string Summary { get; set; }
+        [BoundProperty(UseCustomDefaultValue = true, CustomDefaultValue = 9.99)]
+        public decimal Price { get; set; }
+    }
+
     public class MappingTests
     {
         private static readonly Guid Key = new Guid("6f9619ff-8b86-d011-b42d-00c04fc964ff");
@@ -98,6 +107,37 @@ namespace Zenvizo.Tests
             Assert.Equal(3, pages[0].Rank);
             Assert.Equal(42, pages[1].Rank);
             Assert.Equal(0, pages[0].Id);
+        }
+
+        [Fact]
+        public void NullCellsFromAReaderGiveWhatTheRowGives()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("Id", typeof(int));
+            table.Columns.Add("Rank", typeof(long));
+            table.Rows.Add(DBNull.Value, DBNull.Value);
+            BoundPropertyInfosCollection infos = new BoundPropertyInfosCollection();
+            infos.Add(new BoundPropertyInfos("Id"));
+            infos.Add(new BoundPropertyInfos("Rank", true, 42));
+
+            Assert.Equal(new List<int> { 0 }, ObjectLoader.LoadList<int>(table.CreateDataReader()));
+            Assert.Equal(new List<string> { null }, ObjectLoader.LoadList<string>(table.CreateDataReader()));
+            Page page = ObjectLoader.LoadList<Page>(table.CreateDataReader(), null, infos)[0];
+            Assert.Equal(0, page.Id);
+            Assert.Equal(42, page.Rank);
+        }
+
+        [Fact]
+        public void BoundPropertiesTakeTheirCustomDefaultsForNullCells()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("summary", typeof(string));
+            table.Columns.Add("Price", typeof(decimal));
+            table.Rows.Add(DBNull.Value, DBNull.Value);
+
+            BoundArticle fromRow = ObjectLoader.Load<BoundArticle>(table.Rows[0]);
+            BoundArticle fromReader = ObjectLoader.LoadList<BoundArticle>(table.CreateDataReader())[0];
+            Assert.Equal(new object[] { "n/a", 9.99m, "n/a", 9.99m }, new object[] { fromRow.Summary, fromRow.Price, fromReader.Summary, fromReader.Price });
         }
 
         [Fact]

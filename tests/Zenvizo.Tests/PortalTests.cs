@@ -37,7 +37,7 @@ namespace Zenvizo.Tests
                 IndexOf(body, "<html><head><title>Welcome</title>"),
                 IndexOf(body, "<meta name=\"description\" content=\"The portal's home page\"/>"),
                 IndexOf(body, "<meta name=\"generator\" content=\"Zenvizo portal\" />"),
-                IndexOf(body, "</head><body><noscript>"),
+                IndexOf(body, "</head><body><link rel=\"stylesheet\" href=\"/library/themes/brand/default/site.css\"><noscript>"),
                 IndexOf(body, "<ul class=\"topmenu\"><li><a href=\"/" + Welcome + "\">Welcome</a></li><li><a href=\"/" + News + "\">News</a></li></ul>"),
                 // ToolBarLocation "right" lists the toolbar's pages in reverse order.
                 IndexOf(body, "<ul class=\"toolbar\"><li><a href=\"https://example.org/contact\">Contact</a></li><li><a href=\"https://example.org/help\">Help</a></li></ul>"),
@@ -54,6 +54,7 @@ namespace Zenvizo.Tests
             };
             Assert.Equal(order, order.OrderBy(i => i));
             Assert.DoesNotContain("<component", body);
+            Assert.Contains(".navigation", host.Get("library/themes/brand/default/site.css").Body);
         }
 
         [Fact]

@@ -52,11 +52,10 @@ namespace Zenvizo.Configuration
                         //reset watcher with the new configuration file path
                         if (!string.IsNullOrEmpty(newConfigFilePath))
                         {
-                            // Splitting on the last backslash means the redirected path must be an
-                            // absolute Windows path with a directory part; without a backslash,
-                            // LastIndexOf returns -1 and Substring throws.
-                            watcher.Path = newConfigFilePath.Substring(0, newConfigFilePath.LastIndexOf('\\'));
-                            watcher.Filter = newConfigFilePath.Substring(newConfigFilePath.LastIndexOf('\\') + 1);
+                            // The folder and file name come from the full path, in the form the
+                            // watcher reports its events with.
+                            watcher.Path = Path.GetDirectoryName(Path.GetFullPath(newConfigFilePath));
+                            watcher.Filter = Path.GetFileName(Path.GetFullPath(newConfigFilePath));
 
                             // Only LastWrite changes on this one file raise events, so the
                             // instance is dropped and rebuilt on the next call after an edit.
@@ -83,12 +82,13 @@ namespace Zenvizo.Configuration
         private static void watcher_Changed(object sender, FileSystemEventArgs e)
         {
             // A change to any other file, or one arriving when no instance exists, is ignored;
-            // clearing the instance makes the next GetCurrent reload the file.
-            if (instance != null && e.FullPath == configurationFilePath)
+            // clearing the instance makes the next GetCurrent reload the file. The configured path
+            // is compared in its full form, as the watcher reports it.
+            if (instance != null && e.FullPath == Path.GetFullPath(configurationFilePath))
             {
                 lock (padLock)
                 {
-                    if (instance != null && e.FullPath == configurationFilePath)
+                    if (instance != null && e.FullPath == Path.GetFullPath(configurationFilePath))
                     {
                         //Resetting the instance to null
                         instance = null;

@@ -82,6 +82,7 @@ namespace Zenvizo.Portal.UI.Controls
             sb.AppendFormat("<brand-uri>{0}</brand-uri>",GlobalConfiguration.SiteConfiguration.BrandUri);
             sb.AppendFormat("<SubBannerLogo>{0}</SubBannerLogo>",GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.SubBannerLogo));
             sb.AppendFormat("<SubBannerBackground>{0}</SubBannerBackground>",GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.SubBannerBackground));
+            sb.AppendFormat("<CssStyleSheet>{0}</CssStyleSheet>", GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.CssStyleSheet));
             sb.AppendFormat("<site-uri>{0}</site-uri>",GlobalConfiguration.SiteConfiguration.SiteUri);
             sb.Append("</visual-identity>");
             sb.Append("</page>");

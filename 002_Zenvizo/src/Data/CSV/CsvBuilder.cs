@@ -66,9 +66,7 @@ namespace Zenvizo.Data.CSV
 						}
 						else
 						{
-                            // Doubled quotes follow the CSV quoting rule, but the doubling happens
-                            // even in columns that are not quoted.
-                            value = row.ItemArray[i].ToString().Replace('"'.ToString(), '"'.ToString() + '"'.ToString());
+                            value = row.ItemArray[i].ToString();
                             string format = "{0}" + ';'.ToString();
                             if (quotedFields != null)
                             {
@@ -80,6 +78,9 @@ namespace Zenvizo.Data.CSV
                                         format = '"'.ToString() + "{0}" + '"'.ToString() + ';'.ToString();
                                 }
                             }
+                            // Quotes are doubled only in quoted columns, by the CSV quoting rule.
+                            if (format[0] == '"')
+                                value = value.Replace('"'.ToString(), '"'.ToString() + '"'.ToString());
                             builder.AppendFormat(format, value);
 						}
 					}

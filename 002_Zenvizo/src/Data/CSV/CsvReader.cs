@@ -166,10 +166,10 @@ namespace Zenvizo.Data.CSV
                 else
                 {
                     // Searching for the last index of '"' in the multi-line data.
-                    string lastIn = currentColumn;
-                    // Keeps joining while the last piece has no closing quote or ends in a
-                    // doubled, escaped quote.
-                    while (!lastIn.EndsWith("\"") || lastIn.EndsWith("\"\""))
+                    string lastIn = currentColumn.Substring(1);
+                    // Keeps joining while the text after the opening quote ends in an even number
+                    // of quotes: none, or only doubled, escaped ones.
+                    while ((lastIn.Length - lastIn.TrimEnd('"').Length) % 2 == 0)
                     {
                         string toAdd;
 

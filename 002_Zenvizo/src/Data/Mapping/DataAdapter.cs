@@ -125,10 +125,9 @@ namespace Zenvizo.Data.Mapping
             else if (this.reader != null)
             {
                 int index = this.readerColumnNames.IndexOf(columnName);
-                if (index != -1)
+                // A DBNull from the reader stays null, as a null column in the row does.
+                if (index != -1 && !this.reader.IsDBNull(index))
                 {
-                    // A DBNull from the reader is kept as a value rather than turned into null, so
-                    // the custom default is not used for it.
                     dataValue = this.reader.GetValue(index);
                 }
             }

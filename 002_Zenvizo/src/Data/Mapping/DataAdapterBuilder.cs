@@ -181,6 +181,11 @@ namespace Zenvizo.Data.Mapping
                     string clmnName = boundPropertyInfo.DataColumnName;
                     bool useCustomDefaultVal = boundPropertyInfo.UseCustomDefaultValue;
                     object customDefaultVal = boundPropertyInfo.CustomDefaultValue;
+                    // A NULL cell gets the attribute's custom default, read back from the attribute
+                    // and converted as a cell would be, or else default(T).
+                    string defaultValueSnipet = useCustomDefaultVal
+                        ? GetConvertCodeSnipet(propertyInfo.PropertyType, string.Format("((Zenvizo.Data.Mapping.BoundPropertyAttribute)typeof({0}).GetProperty(\"{1}\").GetCustomAttributes(typeof(Zenvizo.Data.Mapping.BoundPropertyAttribute), false)[0]).CustomDefaultValue", targetTypeFullName, boundPropertyInfo.PropertyName))
+                        : string.Format("default({0})", Compilation.GetTypeCodeSnipet(propertyInfo.PropertyType));
 
                     #region Fill IDataRecord by column name
 
@@ -191,7 +196,7 @@ namespace Zenvizo.Data.Mapping
                     fillByRowMethod.AppendFormat("}}\r\n");
                     fillByRowMethod.AppendFormat("else\r\n");
                     fillByRowMethod.AppendFormat("{{\r\n");
-                    fillByRowMethod.AppendFormat("typedTarget.{0} = default({1});\r\n", boundPropertyInfo.PropertyName, Compilation.GetTypeCodeSnipet(propertyInfo.PropertyType));
+                    fillByRowMethod.AppendFormat("typedTarget.{0} = {1};\r\n", boundPropertyInfo.PropertyName, defaultValueSnipet);
                     fillByRowMethod.AppendFormat("}}\r\n");
                     #endregion
 
@@ -203,7 +208,7 @@ namespace Zenvizo.Data.Mapping
                     fillByReaderMethod.AppendFormat("}}\r\n");
                     fillByReaderMethod.AppendFormat("else\r\n");
                     fillByReaderMethod.AppendFormat("{{\r\n");
-                    fillByReaderMethod.AppendFormat("typedTarget.{0} = default({1});\r\n", boundPropertyInfo.PropertyName, Compilation.GetTypeCodeSnipet(propertyInfo.PropertyType));
+                    fillByReaderMethod.AppendFormat("typedTarget.{0} = {1};\r\n", boundPropertyInfo.PropertyName, defaultValueSnipet);
                     fillByReaderMethod.AppendFormat("}}\r\n");
                     #endregion
 

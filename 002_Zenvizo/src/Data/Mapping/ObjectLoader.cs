@@ -452,11 +452,10 @@ namespace Zenvizo.Data.Mapping
         {
             T data = default(T);
 
-            // A null reader skips conversion, but the handler is still raised with it.
-            if (reader != null)
+            // A null reader or a DBNull first column leaves default(T), as the DataRow path does;
+            // the handler is still raised.
+            if (reader != null && !reader.IsDBNull(0))
             {
-                // This path has no DBNull check, so a NULL first column reaches the converter as
-                // DBNull.Value.
                 data = Converter.ConvertTo<T>(reader.GetValue(0));
             }
 

@@ -4,6 +4,7 @@
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
   <xsl:template match="/page">
     <body>
+      <link rel="stylesheet" href="{visual-identity/CssStyleSheet}" />
       <noscript><section sname="noscript" /></noscript>
       <div class="header">
         <a class="brand" href="{visual-identity/top-uri}">Portal</a>

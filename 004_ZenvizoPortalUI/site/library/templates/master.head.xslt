@@ -2,6 +2,5 @@
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
   <xsl:template match="/">
     <meta name="generator" content="Zenvizo portal" />
-    <style type="text/css">body { font-family: sans-serif; } .navigation { float: left; width: 12em; }</style>
   </xsl:template>
 </xsl:stylesheet>
