@@ -24,15 +24,22 @@ namespace Zenvizo.Tests
             Assert.Equal("False tcp://localhost:572/LoggingServer", result);
         }
 
+        /// <summary>
+        /// Writes the separate file with the given log element, and gives the program's own config
+        /// that names it under the appSettings key, in Windows form (MONO_IOMAP maps it).
+        /// </summary>
+        private static string ConfigNamingSeparateFile(string file, string logElement)
+        {
+            File.WriteAllText(file, "<configuration>" + SectionDeclaration + "<zenvizo>" + logElement + "</zenvizo></configuration>");
+            return "<configuration>" + SectionDeclaration + "<appSettings><add key=\"zenvizo/eap/configuration\" value=\"" +
+                file.Replace('/', '\\') + "\"/></appSettings><zenvizo><log/></zenvizo></configuration>";
+        }
+
         [Fact]
         public void AppSettingsKeyRedirectsToASeparateFile()
         {
-            string file = Path.Combine(TestDomain.NewFolder(), "zenvizo.config");
-            File.WriteAllText(file, "<configuration>" + SectionDeclaration +
-                "<zenvizo><log useServer=\"true\" location=\"tcp://localhost:5720/LoggingServer\"/></zenvizo></configuration>");
-            // The wrapper splits the path at its last backslash, as on Windows; MONO_IOMAP maps it.
-            string config = "<configuration>" + SectionDeclaration + "<appSettings><add key=\"zenvizo/eap/configuration\" value=\"" +
-                file.Replace('/', '\\') + "\"/></appSettings><zenvizo><log/></zenvizo></configuration>";
+            string config = ConfigNamingSeparateFile(Path.Combine(TestDomain.NewFolder(), "zenvizo.config"),
+                "<log useServer=\"true\" location=\"tcp://localhost:5720/LoggingServer\"/>");
             Assert.Equal("True tcp://localhost:5720/LoggingServer", TestDomain.Run(config, ReadLogSettings));
         }
 
@@ -54,10 +61,7 @@ namespace Zenvizo.Tests
         public void EditOfTheSeparateFileIsReadOnTheNextCall()
         {
             string file = Path.Combine(TestDomain.NewFolder(), "zenvizo.config");
-            File.WriteAllText(file, "<configuration>" + SectionDeclaration +
-                "<zenvizo><log location=\"tcp://localhost:6001/LoggingServer\"/></zenvizo></configuration>");
-            string config = "<configuration>" + SectionDeclaration + "<appSettings><add key=\"zenvizo/eap/configuration\" value=\"" +
-                file.Replace('/', '\\') + "\"/></appSettings></configuration>";
+            string config = ConfigNamingSeparateFile(file, "<log location=\"tcp://localhost:6001/LoggingServer\"/>");
             Assert.Equal("tcp://localhost:6001/LoggingServer tcp://localhost:6002/LoggingServer", TestDomain.Run(config, ReadLogSettingsBeforeAndAfterAnEdit, file));
         }
 
