@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.IO;
 using Zenvizo.UnifiedLoggingService;
 
 namespace Zenvizo.LogServer
@@ -8,6 +9,7 @@ namespace Zenvizo.LogServer
     {
         private static LogContext instance;
         private LogFile unifiedStorage;
+        private string storageFolder;
 
         private static object padLock = "For locking";
 
@@ -27,6 +29,7 @@ namespace Zenvizo.LogServer
         public LogContext()
         {
             var config = (ServerConfiguration)ConfigurationManager.GetSection("zenvizo.logserver");
+            storageFolder = Path.GetFullPath(config.StorageFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             if (!String.IsNullOrEmpty(config.UnifiedStorageLocation))
             {
                 unifiedStorage = new LogFile(config.UnifiedStorageLocation);
@@ -41,7 +44,11 @@ namespace Zenvizo.LogServer
             var storage = unifiedStorage;
             if (unifiedStorage == null)
             {
-                storage = new LogFile(fullFileName);
+                // A client's file is kept inside the storage folder.
+                string path = Path.GetFullPath(Path.Combine(storageFolder, fullFileName));
+                if (!path.StartsWith(storageFolder))
+                    throw new UnauthorizedAccessException("Log file outside the storage folder : " + fullFileName);
+                storage = new LogFile(path);
             }
             foreach (var logEvent in events)
             {

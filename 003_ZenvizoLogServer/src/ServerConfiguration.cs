@@ -17,10 +17,20 @@ namespace Zenvizo.LogServer
             set { this[PropertyNames.UnifiedStorageLocation] = value; }
         }
 
+        /// <summary>
+        /// The folder that every file a client names must lie in; the server's working folder by default.
+        /// </summary>
+        [ConfigurationProperty(PropertyNames.StorageFolder, IsRequired = false, DefaultValue = ".")]
+        public string StorageFolder {
+            get { return (string) this[PropertyNames.StorageFolder]; }
+            set { this[PropertyNames.StorageFolder] = value; }
+        }
+
         internal static class PropertyNames
         {
             public const string Port = "port";
             public const string UnifiedStorageLocation = "unifiedStorageLocation";
+            public const string StorageFolder = "storageFolder";
         }
     }
 }

@@ -18,14 +18,15 @@ namespace Zenvizo.Tests
             private readonly Process process;
             public readonly int Port = TestDomain.FreePort();
 
-            public LogServer(string unifiedStorageLocation)
+            public LogServer(string unifiedStorageLocation, string storageFolder = null)
             {
                 string folder = TestDomain.NewFolder();
                 foreach (string file in new[] { "Zenvizo.LogServer.exe", "Zenvizo.dll" })
                     File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(folder, file));
                 File.WriteAllText(Path.Combine(folder, "Zenvizo.LogServer.exe.config"),
                     "<configuration><configSections><section name=\"zenvizo.logserver\" type=\"Zenvizo.LogServer.ServerConfiguration, Zenvizo.LogServer\"/></configSections>" +
-                    "<zenvizo.logserver port=\"" + Port + "\"" + (unifiedStorageLocation == null ? "" : " unifiedStorageLocation=\"" + unifiedStorageLocation + "\"") + "/></configuration>");
+                    "<zenvizo.logserver port=\"" + Port + "\"" + (unifiedStorageLocation == null ? "" : " unifiedStorageLocation=\"" + unifiedStorageLocation + "\"") +
+                    (storageFolder == null ? "" : " storageFolder=\"" + storageFolder + "\"") + "/></configuration>");
                 ProcessStartInfo start = new ProcessStartInfo("mono", "Zenvizo.LogServer.exe");
                 start.WorkingDirectory = folder;
                 start.UseShellExecute = false;
@@ -73,9 +74,10 @@ namespace Zenvizo.Tests
         [Fact]
         public void EventsOfAClientWithUseServerReachTheFileItNamed()
         {
-            using (LogServer server = new LogServer(null))
+            string folder = TestDomain.NewFolder();
+            using (LogServer server = new LogServer(null, folder))
             {
-                string path = Path.Combine(TestDomain.NewFolder(), "client.log");
+                string path = Path.Combine(folder, "client.log");
                 Assert.Equal(false, TestDomain.Run(ClientConfig(server.Port), LogTwoEvents, path));
 
                 string[] lines = WaitForLines(path, 2);
@@ -85,6 +87,11 @@ namespace Zenvizo.Tests
                 ILoggingServer proxy = (ILoggingServer)Activator.GetObject(typeof(ILoggingServer), "tcp://localhost:" + server.Port + "/LoggingServer");
                 long elapsed = proxy.Ping(DateTime.Now.Ticks);
                 Assert.InRange(elapsed, 0, TimeSpan.TicksPerMinute);
+
+                // A file outside the server's storage folder is refused.
+                string outside = Path.Combine(TestDomain.NewFolder(), "outside.log");
+                Assert.ThrowsAny<Exception>(() => TestDomain.Run(ClientConfig(server.Port), LogTwoEvents, outside));
+                Assert.False(File.Exists(outside));
             }
         }
 
