@@ -150,14 +150,14 @@ namespace Zenvizo.Portal.UI
 			if (xi.MoveNext())
 			{
 				string title = xi.Current.GetAttribute("content", "");
-				l.Text += string.Format("<title>{0}</title>", title);
+				l.Text += string.Format("<title>{0}</title>", HttpUtility.HtmlEncode(title));
 			}
 			xi = xp.Select("content/head/meta");
 			while (xi.MoveNext())
 			{
 				string name = xi.Current.GetAttribute("name", "");
 				string content = xi.Current.GetAttribute("content", "");
-				l.Text += string.Format("<meta name=\"{0}\" content=\"{1}\"/>", name, content);
+				l.Text += string.Format("<meta name=\"{0}\" content=\"{1}\"/>", HttpUtility.HtmlAttributeEncode(name), HttpUtility.HtmlAttributeEncode(content));
 			}
 			page.Controls.Add(l);
 			PlaceHolder phHead = new PlaceHolder();
@@ -200,10 +200,11 @@ namespace Zenvizo.Portal.UI
 			string querystring = string.Empty;
 			Literal l;
 			// Rebuilds the query string without the page parameter, so a postback keeps the other
-			// arguments; for example a=1 and b=2 give "?a=1&b=2".
+			// arguments; for example a=1 and b=2 give "?a=1&b=2", and a repeated key keeps each value.
 			foreach (string key in HttpContext.Current.Request.QueryString.AllKeys)
 				if (key != GlobalConfiguration.ContentManagementPageParameter)
-					querystring += key + "=" + HttpUtility.UrlEncode(HttpContext.Current.Request[key]) + "&";
+					foreach (string value in HttpContext.Current.Request.QueryString.GetValues(key))
+						querystring += key + "=" + HttpUtility.UrlEncode(value) + "&";
 			if (querystring.Length > 0)
 				querystring = "?" + querystring.Remove(querystring.Length - 1);
 			if (this.postUrl == null)

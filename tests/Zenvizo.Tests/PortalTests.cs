@@ -35,7 +35,7 @@ namespace Zenvizo.Tests
             int[] order =
             {
                 IndexOf(body, "<html><head><title>Welcome</title>"),
-                IndexOf(body, "<meta name=\"description\" content=\"The portal's home page\"/>"),
+                IndexOf(body, "<meta name=\"description\" content=\"The portal&#39;s home page\"/>"),
                 IndexOf(body, "<meta name=\"generator\" content=\"Zenvizo portal\" />"),
                 IndexOf(body, "</head><body><link rel=\"stylesheet\" href=\"/library/themes/brand/default/site.css\"><noscript>"),
                 IndexOf(body, "<ul class=\"topmenu\"><li><a href=\"/" + Welcome + "\">Welcome</a></li><li><a href=\"/" + News + "\">News</a></li></ul>"),
@@ -66,6 +66,33 @@ namespace Zenvizo.Tests
             foreach (string hidden in new[] { "topmenu", "toolbar", "class=\"menu\"", "adpanel", "ratingcontrol", "footermenu" })
                 Assert.DoesNotContain(hidden, body);
             Assert.DoesNotContain("printinfos", host.Get(News).Body);
+        }
+
+        [Fact]
+        public void SiteSettingsWithAnAmpersandReachTheLayout()
+        {
+            string config = Path.Combine(PortalHost.Folder, "site", "site.config");
+            string original = File.ReadAllText(config);
+            string brand = "<a class=\"brand\" href=\"/" + Welcome + "&amp;print=0\">";
+            PortalHost.Response page = null;
+            try
+            {
+                File.WriteAllText(config, original.Replace("</topUri>", "&amp;print=0</topUri>"));
+                // The site's settings are read again once the cache sees the file change.
+                for (int i = 0; i < 100 && (page == null || !page.Body.Contains(brand)); i++)
+                {
+                    Thread.Sleep(200);
+                    page = host.Get(News);
+                }
+                Assert.Equal(200, page.Status);
+                IndexOf(page.Body, brand);
+            }
+            finally
+            {
+                File.WriteAllText(config, original);
+                for (int i = 0; i < 100 && host.Get(News).Body.Contains("print=0\""); i++)
+                    Thread.Sleep(200);
+            }
         }
 
         [Fact]
@@ -128,6 +155,28 @@ namespace Zenvizo.Tests
             MenuSection section = new MenuSection("Main").AddPage(page).AddPage("Help", "https://example.org/help");
             Assert.Equal("<section name=\"Main\"><page guid=\"" + page.Guid + "\" name=\"Home\"/><page guid=\"" + section[1].Guid +
                 "\" name=\"Help\" external-uri=\"https://example.org/help\"/></section>", section.OuterXml);
+
+            // Markup characters in names and addresses come back as they were.
+            MenuSection marked = new MenuSection("Q&A").AddPage("Terms & \"Conditions\"", "/terms.aspx?a=1&b=<2>");
+            System.Xml.Linq.XElement parsed = System.Xml.Linq.XElement.Parse(marked.OuterXml);
+            Assert.Equal("Q&A", (string)parsed.Attribute("name"));
+            Assert.Equal("Terms & \"Conditions\"", (string)parsed.Element("page").Attribute("name"));
+            Assert.Equal("/terms.aspx?a=1&b=<2>", (string)parsed.Element("page").Attribute("external-uri"));
+        }
+
+        [Fact]
+        public void LayoutTextAndAttributesStayEscaped()
+        {
+            System.Web.UI.Control parent = new System.Web.UI.Control();
+            using (System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(new StringReader("<a title=\"&quot;x&quot; &amp; y\">1 &lt; 2 &amp; &lt;b&gt;</a>")))
+            {
+                reader.Read();
+                PageLayoutHelper.AddElement(reader, parent);
+                reader.Read();
+                PageLayoutHelper.AddTextElement(reader, parent);
+            }
+            Assert.Equal("<a title=\"&quot;x&quot; &amp; y\">", ((System.Web.UI.WebControls.Literal)parent.Controls[0]).Text);
+            Assert.Equal("1 &lt; 2 &amp; &lt;b&gt;", ((System.Web.UI.WebControls.Literal)parent.Controls[1]).Text);
         }
     }
 }

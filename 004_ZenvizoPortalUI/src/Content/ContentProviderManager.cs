@@ -60,7 +60,8 @@ namespace Zenvizo.Portal.UI.Content
 			string protocol = keys[0];
 			IContentProvider cp = providers[protocol];
 			XmlDocument doc = new XmlDocument();
-			doc.Load(cp.Content(keys[1]));
+			using (XmlReader contentReader = cp.Content(keys[1]))
+				doc.Load(contentReader);
 			// Stores the serialized document so each hit is parsed again into a new reader.
 			e.Item = doc.OuterXml;
 		}
@@ -191,7 +192,8 @@ namespace Zenvizo.Portal.UI.Content
 		public XmlDocument LoadContent(string contentPath)
 		{
 			XmlDocument xd = new XmlDocument();
-			xd.Load(this.GetContentXml(contentPath));
+			using (XmlReader reader = this.GetContentXml(contentPath))
+				xd.Load(reader);
 			return xd;
 		}
 		/// <summary>

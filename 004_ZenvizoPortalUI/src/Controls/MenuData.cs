@@ -2,6 +2,7 @@ namespace Zenvizo.Portal.UI.Controls
 {
     using System;
     using System.Collections.Generic;
+    using System.Security;
     using System.Text;
 
     public class MenuPage
@@ -61,15 +62,15 @@ namespace Zenvizo.Portal.UI.Controls
                 // page element
                 s.AppendFormat(
                     "<page guid=\"{0}\" name=\"{1}\""
-                    , guid
-                    , name
+                    , SecurityElement.Escape(guid)
+                    , SecurityElement.Escape(name)
                     );
 
-                // Attributes are written in the order content, uri, external-uri. A null value
-                // does not equal "", so it is written as an empty attribute.
-                if (content != "") s.AppendFormat(" content=\"{0}\"", content);
-                if (uri != "") s.AppendFormat(" uri=\"{0}\"", uri);
-                if (externalUri != "") s.AppendFormat(" external-uri=\"{0}\"", externalUri);
+                // Attributes are written escaped, in the order content, uri, external-uri. A null
+                // value does not equal "", so it is written as an empty attribute.
+                if (content != "") s.AppendFormat(" content=\"{0}\"", SecurityElement.Escape(content));
+                if (uri != "") s.AppendFormat(" uri=\"{0}\"", SecurityElement.Escape(uri));
+                if (externalUri != "") s.AppendFormat(" external-uri=\"{0}\"", SecurityElement.Escape(externalUri));
 
                 s.Append("/>");
 
@@ -155,7 +156,7 @@ namespace Zenvizo.Portal.UI.Controls
                 s.Append("<section");
 
                 // A section with an empty name is written as <section> with no name attribute.
-                if (name != "") s.AppendFormat(" name=\"{0}\"", name);
+                if (name != "") s.AppendFormat(" name=\"{0}\"", SecurityElement.Escape(name));
 
                 s.Append(">");
 

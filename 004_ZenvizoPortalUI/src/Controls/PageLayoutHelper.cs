@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using Zenvizo.Portal.UI.Configuration;
 using Zenvizo.Portal.UI.Content;
 using System.Web;
+using System.Security;
 
 namespace Zenvizo.Portal.UI.Controls
 {
@@ -15,10 +16,10 @@ namespace Zenvizo.Portal.UI.Controls
         public static void AddElement(XmlTextReader reader, System.Web.UI.Control parent)
         {
             // Rebuilds the start tag from the reader's current element; attribute values are
-            // written back as the reader reports them, without re-escaping.
+            // escaped again, as the reader reports them decoded.
             string result = "<" + reader.Name;
             while (reader.MoveToNextAttribute()){
-                result += String.Format(" {0}=\"{1}\"", reader.Name, reader.Value);
+                result += String.Format(" {0}=\"{1}\"", reader.Name, HttpUtility.HtmlAttributeEncode(reader.Value));
             }
             result += ">";
             
@@ -38,8 +39,8 @@ namespace Zenvizo.Portal.UI.Controls
 
         public static void AddTextElement(XmlTextReader reader, System.Web.UI.Control parent)
         {
-            // The node value goes into the Literal as is, so it reaches the page as raw markup.
-            string result = reader.Value;
+            // The reader decodes the node value, so it is encoded again to reach the page as text.
+            string result = HttpUtility.HtmlEncode(reader.Value);
 
             Literal l = new Literal();
             l.Text = result;
@@ -70,20 +71,20 @@ namespace Zenvizo.Portal.UI.Controls
             sb.AppendFormat("<page print-mode=\"{0}\">", isPrint.ToString().ToLower());
             sb.AppendFormat("<navigation-menu location=\"{0}\"/>", GlobalConfiguration.SiteConfiguration.MenuLocation);
             sb.Append("<visual-identity>");
-            // Setting values are formatted into the markup without escaping; a value holding "<"
-            // or "&" makes LoadXml below throw.
-            sb.AppendFormat("<GlobalTag>{0}</GlobalTag>",GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.GlobalTag));
-            sb.AppendFormat("<GlobalEnlightments>{0}</GlobalEnlightments>",GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.GlobalEnlightments));
-            sb.AppendFormat("<GlobalBackground>{0}</GlobalBackground>", GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.GlobalBackground));
-            sb.AppendFormat("<top-uri>{0}</top-uri>",GlobalConfiguration.SiteConfiguration.TopUri);
-            sb.AppendFormat("<SiteBannerLogo>{0}</SiteBannerLogo>", GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.SiteBannerLogo));
-            sb.AppendFormat("<SiteBannerBackground>{0}</SiteBannerBackground>", GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.SiteBannerBackground));
-            sb.AppendFormat("<SiteFooterBackground>{0}</SiteFooterBackground>", GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.SiteFooterBackground));
-            sb.AppendFormat("<brand-uri>{0}</brand-uri>",GlobalConfiguration.SiteConfiguration.BrandUri);
-            sb.AppendFormat("<SubBannerLogo>{0}</SubBannerLogo>",GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.SubBannerLogo));
-            sb.AppendFormat("<SubBannerBackground>{0}</SubBannerBackground>",GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.SubBannerBackground));
-            sb.AppendFormat("<CssStyleSheet>{0}</CssStyleSheet>", GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.CssStyleSheet));
-            sb.AppendFormat("<site-uri>{0}</site-uri>",GlobalConfiguration.SiteConfiguration.SiteUri);
+            // Setting values are escaped, as a value holding "<" or "&" would make LoadXml below
+            // throw.
+            sb.AppendFormat("<GlobalTag>{0}</GlobalTag>",SecurityElement.Escape(GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.GlobalTag)));
+            sb.AppendFormat("<GlobalEnlightments>{0}</GlobalEnlightments>",SecurityElement.Escape(GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.GlobalEnlightments)));
+            sb.AppendFormat("<GlobalBackground>{0}</GlobalBackground>", SecurityElement.Escape(GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.GlobalBackground)));
+            sb.AppendFormat("<top-uri>{0}</top-uri>",SecurityElement.Escape(GlobalConfiguration.SiteConfiguration.TopUri));
+            sb.AppendFormat("<SiteBannerLogo>{0}</SiteBannerLogo>", SecurityElement.Escape(GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.SiteBannerLogo)));
+            sb.AppendFormat("<SiteBannerBackground>{0}</SiteBannerBackground>", SecurityElement.Escape(GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.SiteBannerBackground)));
+            sb.AppendFormat("<SiteFooterBackground>{0}</SiteFooterBackground>", SecurityElement.Escape(GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.SiteFooterBackground)));
+            sb.AppendFormat("<brand-uri>{0}</brand-uri>",SecurityElement.Escape(GlobalConfiguration.SiteConfiguration.BrandUri));
+            sb.AppendFormat("<SubBannerLogo>{0}</SubBannerLogo>",SecurityElement.Escape(GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.SubBannerLogo)));
+            sb.AppendFormat("<SubBannerBackground>{0}</SubBannerBackground>",SecurityElement.Escape(GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.SubBannerBackground)));
+            sb.AppendFormat("<CssStyleSheet>{0}</CssStyleSheet>", SecurityElement.Escape(GlobalConfiguration.SiteConfiguration.GetThemePartPath(ThemePartType.CssStyleSheet)));
+            sb.AppendFormat("<site-uri>{0}</site-uri>",SecurityElement.Escape(GlobalConfiguration.SiteConfiguration.SiteUri));
             sb.Append("</visual-identity>");
             sb.Append("</page>");
             XmlDocument xd = new XmlDocument();
