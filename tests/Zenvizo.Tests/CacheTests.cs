@@ -39,6 +39,22 @@ namespace Zenvizo.Tests
         }
 
         [Fact]
+        public void AddingUnderAKeyInUseReplacesTheItemAndTheOldTimerLeavesTheNewOne()
+        {
+            Cache<string> cache = new Cache<string>(2);
+            cache.Add("a", "old");
+            cache.Add("a", "newer");
+            Assert.Equal("newer", cache.Get("a"));
+            Assert.Equal(new[] { "newer" }, cache.ToArray());
+
+            // The first items' timers fire 5 s after they were added, while this one still holds.
+            Thread.Sleep(4000);
+            cache.Add("a", "newest");
+            Thread.Sleep(1500);
+            Assert.Equal("newest", cache.Get("a"));
+        }
+
+        [Fact]
         public void WeakReferencesLetCollectedItemsGo()
         {
             Cache<object> cache = new Cache<object>(0, true);

@@ -56,6 +56,16 @@ namespace Zenvizo.Tests
         string Summary(int id);
     }
 
+    public interface IArticleCounts
+    {
+        [Command(Name = "SELECT COUNT(*) FROM Article WHERE Id >= 500", CommandType = CommandTypes.CommandText, CommandBehavior = Operations.MapScalar, ReturnType = typeof(int))]
+        int Count();
+
+        [Command(Name = "SELECT COUNT(*) FROM Article WHERE Id >= 500 AND (@max IS NULL OR Id <= @max)", CommandType = CommandTypes.CommandText, CommandBehavior = Operations.MapScalar, ReturnType = typeof(int))]
+        [Parameter(Name = "max", Source = "@max", SourceType = SqlDbType.Int)]
+        int Count(int? max);
+    }
+
     public interface IUndeclaredParameter
     {
         [Command(Name = "SELECT 1", CommandType = CommandTypes.CommandText, CommandBehavior = Operations.ExecuteNonQuery)]
@@ -154,6 +164,22 @@ namespace Zenvizo.Tests
         }
 
         [Fact]
+        public void OverloadsAndNullableParametersAreImplemented()
+        {
+            using (DataContext<IArticles> context = new DataContext<IArticles>("StandIn"))
+            {
+                context.Operations.Add(501, "One", null, Guid.Empty);
+                context.Operations.Add(502, "Two", null, Guid.Empty);
+            }
+            using (DataContext<IArticleCounts> counts = new DataContext<IArticleCounts>("StandIn"))
+            {
+                Assert.Equal(2, counts.Operations.Count());
+                Assert.Equal(1, counts.Operations.Count(501));
+                Assert.Equal(2, counts.Operations.Count(null));
+            }
+        }
+
+        [Fact]
         public void BuilderRefusesWhatItCannotImplement()
         {
             Assert.Throws<InvalidOperationException>(() => new DataContext<Article>("StandIn"));
@@ -197,6 +223,7 @@ namespace Zenvizo.Tests
                 DataHelper.AddParameter(byReference, "@reference", SqlDbType.UniqueIdentifier, Second);
                 Assert.Equal(Second, DataHelper.GetGuid(byReference));
                 Assert.Equal(Guid.Empty, DataHelper.GetGuid(connection.CreateCommand("SELECT Reference FROM Article WHERE Id = -1")));
+                Assert.Equal(Guid.Empty, DataHelper.GetGuid(connection.CreateCommand("SELECT Summary FROM Article WHERE Id = 401")));
 
                 string mapped = "SELECT Id, Title, Reference FROM Article WHERE Reference IN (" + DataHelper.ToStringList(new List<Guid> { First, Second }) + ") AND Id >= 401 ORDER BY Id";
                 Assert.Equal(new List<Guid> { First, Second }, DataHelper.GetGuidList(connection.CreateCommand(mapped.Replace("Id, Title, Reference", "Reference"))));

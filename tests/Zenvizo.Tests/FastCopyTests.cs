@@ -24,8 +24,22 @@ namespace Zenvizo.Tests
         public int Age { get; set; }
     }
 
+    public class Badge
+    {
+        public string Name { get; private set; }
+        public int Age { get; set; }
+    }
+
     public class FastCopyTests
     {
+        [Fact]
+        public void PropertiesWithAPrivateSetterAreNotCopied()
+        {
+            Badge badge = FastCopy.Create<Person, Badge>(new Person { Name = "Ann", Age = 30 }, true);
+            Assert.Null(badge.Name);
+            Assert.Equal(30, badge.Age);
+        }
+
         [Fact]
         public void CreateCopiesPropertiesOfTheSameNameAndSimpleType()
         {

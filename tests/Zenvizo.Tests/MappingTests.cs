@@ -36,6 +36,11 @@ namespace Zenvizo.Tests
         public decimal Price { get; set; }
     }
 
+    public class Revision
+    {
+        public Status? Status { get; set; }
+    }
+
     public class MappingTests
     {
         private static readonly Guid Key = new Guid("6f9619ff-8b86-d011-b42d-00c04fc964ff");
@@ -138,6 +143,19 @@ namespace Zenvizo.Tests
             BoundArticle fromRow = ObjectLoader.Load<BoundArticle>(table.Rows[0]);
             BoundArticle fromReader = ObjectLoader.LoadList<BoundArticle>(table.CreateDataReader())[0];
             Assert.Equal(new object[] { "n/a", 9.99m, "n/a", 9.99m }, new object[] { fromRow.Summary, fromRow.Price, fromReader.Summary, fromReader.Price });
+        }
+
+        [Fact]
+        public void NumbersMapOntoNullableEnums()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("Status", typeof(int));
+            table.Rows.Add(1);
+            BoundPropertyInfosCollection infos = new BoundPropertyInfosCollection();
+            infos.Add(new BoundPropertyInfos("Status"));
+
+            Assert.Equal(Status.Published, ObjectLoader.Load<Revision>(table.Rows[0]).Status);
+            Assert.Equal(Status.Published, ObjectLoader.LoadList<Revision>(table, infos)[0].Status);
         }
 
         [Fact]

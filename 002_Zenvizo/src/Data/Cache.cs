@@ -83,9 +83,10 @@ namespace Zenvizo.Data
 
             lock (this)
             {
-                // Removes the entry by key and unsubscribes, so the item no longer refers to the
-                // cache.
-                BaseRemove(item.Key);
+                // Removes the entry by key, unless the key now holds a newer item, and unsubscribes,
+                // so the item no longer refers to the cache.
+                if (BaseGet(item.Key) == item)
+                    BaseRemove(item.Key);
                 item.ItemExpired -= new CacheItem<T>.OnItemExpired(OnItemExpired);
                 item = null;
             }
@@ -218,7 +219,8 @@ namespace Zenvizo.Data
                 ci.ItemExpired += new CacheItem<T>.OnItemExpired(this.OnItemExpired);
             }
 
-            BaseAdd(key, ci);
+            // Adding under a key already in use replaces its item.
+            BaseSet(key, ci);
         }
         #endregion
 

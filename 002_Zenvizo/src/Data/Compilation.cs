@@ -38,6 +38,7 @@ namespace Zenvizo.Data
             }
 
             result = provider.CompileAssemblyFromSource(parameters, assemblyContent);
+            provider.Dispose();
         }
 
         /// <summary>
@@ -110,7 +111,8 @@ namespace Zenvizo.Data
                 arguments = arguments.Remove(arguments.Length - 1, 1);
 
                 StringBuilder snipet = new StringBuilder();
-                snipet.AppendFormat("{0}<", split[0]);
+                // A nested generic type's '+' becomes '.', as in the non-generic branch.
+                snipet.AppendFormat("{0}<", split[0].Replace("+", "."));
 
                 if (numberOfGenericArguments > 0)
                 {

@@ -189,12 +189,13 @@ namespace Zenvizo.Data
                 {
                     foreach (var tp in targetProperties)
                     {
-                        // Name matching only copies properties with the same name and exactly the
-                        // same type, where that type is a value type, an enum or string and is
-                        // public or nested public. Reference types other than string are skipped.
+                        // Name matching only copies properties with the same name, a public getter
+                        // and setter, and exactly the same type, where that type is a value type, an
+                        // enum or string and is public or nested public. Reference types other than
+                        // string are skipped.
                         if (sp.Name == tp.Name &&
-                            sp.CanRead &&
-                            tp.CanWrite &&
+                            sp.GetGetMethod() != null &&
+                            tp.GetSetMethod() != null &&
                             ((sp.PropertyType.IsPublic && tp.PropertyType.IsPublic) ||
                             (sp.PropertyType.IsNestedPublic && tp.PropertyType.IsNestedPublic)) &&
                             sp.PropertyType == tp.PropertyType &&

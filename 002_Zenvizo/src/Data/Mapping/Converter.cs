@@ -33,9 +33,10 @@ namespace Zenvizo.Data.Mapping
                 {
                     finalValue = new Guid(itemValue.ToString());
                 }
-                else if (type.IsEnum)
+                else if ((Nullable.GetUnderlyingType(type) ?? type).IsEnum)
                 {
-                    finalValue = Enum.Parse(type, itemValue.ToString());
+                    // A nullable enum is parsed as its enum.
+                    finalValue = Enum.Parse(Nullable.GetUnderlyingType(type) ?? type, itemValue.ToString());
                 }
                 else
                 {

@@ -237,9 +237,10 @@ namespace Zenvizo.Data.Mapping
             {
                 return string.Format("new Guid({0}.ToString())", parameter);
             }
-            else if (type.IsEnum)
+            else if ((Nullable.GetUnderlyingType(type) ?? type).IsEnum)
             {
-                return string.Format("({0})Enum.Parse(Type.GetType(\"{1}\"), {2}.ToString())", typeFullName, type.AssemblyQualifiedName, parameter);
+                // A nullable enum is parsed as its enum.
+                return string.Format("({0})Enum.Parse(Type.GetType(\"{1}\"), {2}.ToString())", Compilation.GetTypeCodeSnipet(type), (Nullable.GetUnderlyingType(type) ?? type).AssemblyQualifiedName, parameter);
             }
             else if (type.IsGenericType && type.GetGenericTypeDefinition().Equals(typeof(Nullable<>)))
             {
@@ -262,7 +263,7 @@ namespace Zenvizo.Data.Mapping
                 errors.AppendFormat("DataAdapter Compilation Errors : ");
                 foreach (System.CodeDom.Compiler.CompilerError error in compilerResults.Errors)
                 {
-                    errors.AppendFormat(error.ErrorText + "\r\n");
+                    errors.Append(error.ErrorText + "\r\n");
                 }
                 throw new Exception(errors.ToString());
             }

@@ -83,7 +83,8 @@ namespace Zenvizo.Data.SqlClient
                 }
                 Assembly assembly = CompileAssembly(assemblySourceCode, GetDependencies(list.ToArray()));
 
-                foreach (Type interfaceType in interfaceTypes)
+                // Only the types compiled here are looked up in the new assembly.
+                foreach (Type interfaceType in list)
                 {
                     string className = GetClassName(interfaceType);
                     //used to instantiate object
@@ -161,7 +162,7 @@ namespace Zenvizo.Data.SqlClient
                 if (memberInfo.MemberType != MemberTypes.Method)
                     throw new Exception("This interface must have only methods. All other memberTypes are forbidden.");
 
-                MethodInfo methodInfo = interfaceType.GetMethod(memberInfo.Name);
+                MethodInfo methodInfo = (MethodInfo)memberInfo;
 
                 ParameterInfo[] methodInfoParameters = methodInfo.GetParameters();
                 
@@ -246,7 +247,7 @@ namespace Zenvizo.Data.SqlClient
                     }
                     if (methodInfoParameter != null)
                     {
-                        if (methodInfoParameter.ParameterType.IsClass)
+                        if (methodInfoParameter.ParameterType.IsClass || Nullable.GetUnderlyingType(methodInfoParameter.ParameterType) != null)
                         {
                             sb.AppendFormat("if ({0} == null)" + "\r\n", parameterAttribute.Name);
                             sb.AppendFormat("{{" + "\r\n");
@@ -320,7 +321,7 @@ namespace Zenvizo.Data.SqlClient
                 sb.AppendFormat("DataAccess Compilation Errors : ");
                 foreach (CompilerError ce in results.Errors)
                 {
-                    sb.AppendFormat(ce.ErrorText + "\r\n");
+                    sb.Append(ce.ErrorText + "\r\n");
                 }
                 throw new Exception(sb.ToString());
             }

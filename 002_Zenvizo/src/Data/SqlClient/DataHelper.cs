@@ -66,10 +66,10 @@ namespace Zenvizo.Data.SqlClient
         /// <returns>Guid from a SqlCommand object.</returns>
         public static Guid GetGuid(SqlCommand cmd)
         {
-            // ExecuteScalar returns null only when there are no rows, which maps to Guid.Empty;
-            // otherwise the first column's text must parse as a Guid.
+            // No rows (null) and a NULL first column (DBNull) map to Guid.Empty; otherwise the
+            // first column's text must parse as a Guid.
             object id = cmd.ExecuteScalar();
-            if (id != null)
+            if (id != null && id != DBNull.Value)
                 return new Guid(id.ToString());
             else
                 return Guid.Empty;
