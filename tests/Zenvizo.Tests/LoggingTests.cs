@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 using Zenvizo.UnifiedLoggingService;
 
@@ -21,6 +22,35 @@ namespace Zenvizo.Tests
             Assert.Equal(2, lines.Length);
             Assert.Equal(new[] { "tests", "Warning", "first" }, lines[0].Split('\t').Skip(2));
             Assert.Equal(new[] { "tests", "Error", "second" }, lines[1].Split('\t').Skip(2));
+        }
+
+        [Fact]
+        public void ThreadsLoggingAtOnceLoseNoEvents()
+        {
+            string path = Path.Combine(TestDomain.NewFolder(), "threads.log");
+            new LogFile(path).Flush();
+            Exception failure = null;
+            Thread[] threads = Enumerable.Range(0, 8).Select(t => new Thread(() =>
+            {
+                try
+                {
+                    LogFile log = new LogFile(path);
+                    for (int i = 0; i < 2000; i++)
+                        log.AddEvent("tests", EventLevel.InformationLow, "thread " + t);
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            })).ToArray();
+            foreach (Thread thread in threads)
+                thread.Start();
+            foreach (Thread thread in threads)
+                thread.Join();
+            new LogFile(path).Flush();
+
+            Assert.Null(failure);
+            Assert.Equal(16000, File.ReadAllLines(path).Length);
         }
 
         [Fact]

@@ -33,8 +33,10 @@ namespace Zenvizo.Configuration
             //Check if global configuration is not redirected to another config file
             string newConfigFilePath = ConfigurationSettings.AppSettings[settings.GlobalConfigurationAppSettingsKey];
             // Unlocked first check keeps the common path free of locking; the test is repeated
-            // under the lock because another thread may have rebuilt the instance meanwhile.
-            if (instance == null || newConfigFilePath != configurationFilePath)
+            // under the lock because another thread may have rebuilt the instance meanwhile. The
+            // instance is read once into current, as the watcher may reset it at any time.
+            ConfigurationWrapper<TSection, TSettings> current = instance;
+            if (current == null || newConfigFilePath != configurationFilePath)
             {
                 lock (padLock)
                 {
@@ -73,10 +75,11 @@ namespace Zenvizo.Configuration
                         configurationFilePath = newConfigFilePath;
                         instance = new ConfigurationWrapper<TSection, TSettings>(newConfigFilePath);
                     }
+                    current = instance;
                 }
             }
 
-            return instance;
+            return current;
         }
 
         private static void watcher_Changed(object sender, FileSystemEventArgs e)

@@ -36,10 +36,11 @@ namespace Zenvizo.DirectoryServices
                         }
                         builder.Remove(builder.Length - 1, 1);
 
-                        domainRoot = new DirectoryEntry(builder.ToString());
+                        var root = new DirectoryEntry(builder.ToString());
                         // Reading NativeObject binds now, so a bad path throws here instead of on
-                        // first use.
-                        var x = domainRoot.NativeObject;
+                        // first use, and only a bound root is kept.
+                        var x = root.NativeObject;
+                        domainRoot = root;
                     }
                 }
             }
@@ -54,8 +55,9 @@ namespace Zenvizo.DirectoryServices
                 {
                     if (localRoot == null)
                     {
-                        localRoot = new DirectoryEntry("WinNT://.");
-                        var x = localRoot.NativeObject;
+                        var root = new DirectoryEntry("WinNT://.");
+                        var x = root.NativeObject;
+                        localRoot = root;
                     }
                 }
             }
@@ -131,7 +133,9 @@ namespace Zenvizo.DirectoryServices
             string filterValue = EscapeLdapFilterValue(username);
             searcher.Filter = "(&(objectClass=user)(|(cn=" + filterValue + ")(SAMAccountName=" + filterValue + ")))";
             searcher.PropertiesToLoad.Add("MemberOf");
+            searcher.PropertiesToLoad.Add("sAMAccountName");
             var user = searcher.FindOne();
+            searcher.Dispose();
             if (user != null)
             {
                 for (int i = 0; i < user.Properties["MemberOf"].Count; i++)
@@ -144,7 +148,8 @@ namespace Zenvizo.DirectoryServices
                 }
 
                 var ldapSplit = user.Path.Split('/')[2].Split(',');
-                var userName=ldapSplit[0].Split('=')[1];
+                // The login is the account name, not the common name of the path.
+                var userName = user.Properties["sAMAccountName"][0].ToString();
                 var domainName = string.Empty;
                 // Walks back from the end over the DC= parts and stops at the first part that is
                 // not one. Because it moves leftward, the domain ends up as the leftmost DC label.

@@ -40,22 +40,27 @@ namespace Zenvizo.UnifiedLoggingService
         /// <param name="e">The event.</param>
         public void AddEvent(string filePath, Event e)
         {
-            if (!logFileRepository.ContainsKey(filePath))
-                logFileRepository.Add(filePath, new FileCache());
-
-            // While a file is being flushed, new events go to TempEvents so the list being sent is
-            // not modified.
-            if (logFileRepository[filePath].SendingData)            
-                logFileRepository[filePath].TempEvents.Add(e);
-            else
+            // The timer thread sends while application threads add, so the repository and its
+            // lists are only touched under its lock.
+            lock (logFileRepository)
             {
-                logFileRepository[filePath].Events.Add(e);
-            
-                // A file's buffer is flushed as soon as it exceeds 512 events, that is on the
-                // 513th.
-                if (logFileRepository[filePath].Events.Count > 512)
+                if (!logFileRepository.ContainsKey(filePath))
+                    logFileRepository.Add(filePath, new FileCache());
+
+                // While a file is being flushed, new events go to TempEvents so the list being sent is
+                // not modified.
+                if (logFileRepository[filePath].SendingData)            
+                    logFileRepository[filePath].TempEvents.Add(e);
+                else
                 {
-                    SendEvents(filePath);
+                    logFileRepository[filePath].Events.Add(e);
+                
+                    // A file's buffer is flushed as soon as it exceeds 512 events, that is on the
+                    // 513th.
+                    if (logFileRepository[filePath].Events.Count > 512)
+                    {
+                        SendEvents(filePath);
+                    }
                 }
             }
         }
@@ -65,9 +70,12 @@ namespace Zenvizo.UnifiedLoggingService
         /// </summary>
         private void SendEvents()
         {
-            foreach (string filePath in logFileRepository.Keys)
+            lock (logFileRepository)
             {
-                SendEvents(filePath);
+                foreach (string filePath in logFileRepository.Keys)
+                {
+                    SendEvents(filePath);
+                }
             }
         }
 
@@ -77,38 +85,44 @@ namespace Zenvizo.UnifiedLoggingService
         /// <param name="filePath">The file path.</param>
         public void SendEvents(string filePath)
         {
-            FileCache f = logFileRepository[filePath];
-
-            // already sending log file events
-            if (f.SendingData)
-                return;
-
-            f.SendingData = true;
-
-            try
+            lock (logFileRepository)
             {
-                if (ServerProxy.GetCurrent() == null)
-                {
-                    List<string> events = new List<string>();
+                FileCache f;
+                // A file with no event added yet has nothing to send.
+                if (!logFileRepository.TryGetValue(filePath, out f))
+                    return;
 
-                    foreach (Event e in f.Events)
-                        events.Add(e.ToString());
+                // already sending log file events
+                if (f.SendingData)
+                    return;
 
-                    LogFileWriter.Write(filePath, events.ToArray());
-                }
-                else
+                f.SendingData = true;
+
+                try
                 {
-                    ServerProxy.GetCurrent().Add(filePath, f.Events.ToArray());
+                    if (ServerProxy.GetCurrent() == null)
+                    {
+                        List<string> events = new List<string>();
+
+                        foreach (Event e in f.Events)
+                            events.Add(e.ToString());
+
+                        LogFileWriter.Write(filePath, events.ToArray());
+                    }
+                    else
+                    {
+                        ServerProxy.GetCurrent().Add(filePath, f.Events.ToArray());
+                    }
                 }
-            }
-            finally
-            {
-                // Runs even when writing or sending throws, so failed events are dropped rather
-                // than retried, and buffered temp events move back to the main list.
-                f.Events.Clear();
-                f.SendingData = false;
-                f.Events.AddRange(f.TempEvents.ToArray());
-                f.TempEvents.Clear();
+                finally
+                {
+                    // Runs even when writing or sending throws, so failed events are dropped rather
+                    // than retried, and buffered temp events move back to the main list.
+                    f.Events.Clear();
+                    f.SendingData = false;
+                    f.Events.AddRange(f.TempEvents.ToArray());
+                    f.TempEvents.Clear();
+                }
             }
         }
 

@@ -50,8 +50,9 @@ namespace Zenvizo.UnifiedLoggingService
                     var fileNames = Directory.GetFiles(Path.GetDirectoryName(fileName), Path.GetFileName(fileName).Replace(Settings.DateTimeToken, "*"), SearchOption.TopDirectoryOnly);
                     if (fileNames.Length > maxFiles)
                     {
-                        // At most one file is removed per roll, and it is the first one in the
-                        // order GetFiles returns.
+                        // At most one file is removed per roll: the one written longest ago, as
+                        // the unpadded timestamps do not sort by name.
+                        Array.Sort(fileNames, (a, b) => File.GetLastWriteTime(a).CompareTo(File.GetLastWriteTime(b)));
                         File.Delete(fileNames[0]);
                     }
                 }

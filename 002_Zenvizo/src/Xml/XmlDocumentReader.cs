@@ -44,10 +44,10 @@ namespace Zenvizo.Xml
         {
             get
             {
-                // The cache entry may expire between the cast and the check, so xd is reloaded
-                // whenever the second lookup misses.
-                xd = HttpContext.Current.Cache[cacheKey] as XmlDocument;
-                if (HttpContext.Current.Cache[cacheKey] == null)
+                // The cache is looked up once, into a local, as other requests share this reader;
+                // a miss loads the file again.
+                XmlDocument xd = HttpContext.Current.Cache[cacheKey] as XmlDocument;
+                if (xd == null)
                 {
                     xd = new XmlDocument();
                     // Null resolver stops external DTDs and entities from being fetched while
