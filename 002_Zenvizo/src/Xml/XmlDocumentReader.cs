@@ -20,7 +20,6 @@ namespace Zenvizo.Xml
         private string path = "";
         private string cacheKey = "";
 
-        private XmlDocument xd = null;
         public delegate void UpdatedDelegate(object sender, EventArgs args);
         public event UpdatedDelegate DocumentUpdated;
 
