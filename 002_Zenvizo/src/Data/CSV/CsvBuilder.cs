@@ -29,9 +29,9 @@ namespace Zenvizo.Data.CSV
 					builder = new StringBuilder();
 					foreach (DataColumn column in dt.Columns)
 					{
-						builder.AppendFormat("{0}{1}", column.ColumnName, ';');
+						builder.AppendFormat("{0}{1}", column.ColumnName, CsvSettings.CellToken);
 					}
-					writer.Write(builder.ToString().TrimEnd(new char[] { ';' }) + "\r\n");
+					writer.Write(builder.ToString().TrimEnd(new char[] { CsvSettings.CellToken }) + CsvSettings.EndOfLineToken);
 				}
 				foreach (DataRow row in dt.Rows)
 				{
@@ -62,12 +62,12 @@ namespace Zenvizo.Data.CSV
                         string value = null;
 						if (obj is DBNull)
 						{
-							builder.Append(';'.ToString());
+							builder.Append(CsvSettings.CellToken.ToString());
 						}
 						else
 						{
                             value = row.ItemArray[i].ToString();
-                            string format = "{0}" + ';'.ToString();
+                            string format = "{0}" + CsvSettings.CellToken.ToString();
                             if (quotedFields != null)
                             {
                                 foreach (string field in quotedFields)
@@ -75,19 +75,19 @@ namespace Zenvizo.Data.CSV
                                     // Column names are matched case-insensitively; a duplicate
                                     // name in quotedFields has no extra effect.
                                     if ((dt.Columns[i].ColumnName.ToUpper()) == (field.ToUpper()))
-                                        format = '"'.ToString() + "{0}" + '"'.ToString() + ';'.ToString();
+                                        format = CsvSettings.StringToken.ToString() + "{0}" + CsvSettings.StringToken.ToString() + CsvSettings.CellToken.ToString();
                                 }
                             }
                             // Quotes are doubled only in quoted columns, by the CSV quoting rule.
-                            if (format[0] == '"')
-                                value = value.Replace('"'.ToString(), '"'.ToString() + '"'.ToString());
+                            if (format[0] == CsvSettings.StringToken)
+                                value = value.Replace(CsvSettings.StringToken.ToString(), CsvSettings.StringToken.ToString() + CsvSettings.StringToken.ToString());
                             builder.AppendFormat(format, value);
 						}
 					}
 					// Removes the trailing separator, which is a semicolon for both null and
 					// non-null cells.
 					if (builder.Length > 0) builder.Remove(builder.Length - 1, 1);
-					writer.Write(builder.ToString() + "\r\n");
+					writer.Write(builder.ToString() + CsvSettings.EndOfLineToken);
 				}
 			}
 		}

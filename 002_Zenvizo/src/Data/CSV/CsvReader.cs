@@ -152,7 +152,7 @@ namespace Zenvizo.Data.CSV
             // Fields are split on ';' and an unquoted empty field becomes null. A quoted field is
             // rejoined across separators with ';' and across lines with "\r\n", e.g. "a;b";c
             // splits into "a, b" and c, then rejoins to a;b.
-            string[] curLn = lines[currentLine].Split(';');
+            string[] curLn = lines[currentLine].Split(CsvSettings.CellToken);
             for (int i = 0; i < curLn.Length; i++)
             {
                 string currentColumn = curLn[i];
@@ -169,7 +169,7 @@ namespace Zenvizo.Data.CSV
                     string lastIn = currentColumn.Substring(1);
                     // Keeps joining while the text after the opening quote ends in an even number
                     // of quotes: none, or only doubled, escaped ones.
-                    while ((lastIn.Length - lastIn.TrimEnd('"').Length) % 2 == 0)
+                    while ((lastIn.Length - lastIn.TrimEnd(CsvSettings.StringToken).Length) % 2 == 0)
                     {
                         string toAdd;
 
@@ -180,13 +180,13 @@ namespace Zenvizo.Data.CSV
                             // buffered line. That line is consumed too, so Read resumes after it.
                             currentLine++;
                             i = 0;
-                            curLn = lines[currentLine].Split(';');
-                            toAdd = "\r\n" + curLn[i];
+                            curLn = lines[currentLine].Split(CsvSettings.CellToken);
+                            toAdd = CsvSettings.EndOfLineToken + curLn[i];
                         }
                         else
                         {
                             if (i > 0)
-                                toAdd = ';' + curLn[i];
+                                toAdd = CsvSettings.CellToken + curLn[i];
                             else
                                 toAdd = curLn[i];
                         }
