@@ -1,5 +1,4 @@
 using System.Configuration;
-using System.Xml.Schema;
 
 namespace Zenvizo
 {
@@ -8,24 +7,21 @@ namespace Zenvizo
         /// <summary>
         /// Marked required, so loading this section fails when the log element is missing.
         /// </summary>
-        [ConfigurationProperty("log", IsRequired=true)]
+        [ConfigurationProperty(PropertyNames.Log, IsRequired=true)]
         public LogConfiguration Log
         {
             get
             {
-                return (LogConfiguration)this["log"];
+                return (LogConfiguration)this[PropertyNames.Log];
             }
             set
             {
-                this["log"] = value;
+                this[PropertyNames.Log] = value;
             }
         }
 
         internal static class PropertyNames
         {
-            /// <summary>
-            /// Must stay equal to the "log" literals above.
-            /// </summary>
             public const string Log = "log";
         }
     }
