@@ -57,10 +57,10 @@ namespace Zenvizo.Xml
                     // Fires on every load, including the first, before the document is put into
                     // the cache.
                     if (DocumentUpdated != null) DocumentUpdated(this, new EventArgs());                    
-                    double CachedPages = 10; //Default is 10 minutes
+                    double cacheMinutes = 10; //Default is 10 minutes
                     // Entry leaves the cache after ten minutes absolute or when the file changes,
                     // whichever comes first; sliding expiration is off.
-                    HttpContext.Current.Cache.Insert(cacheKey, xd, new CacheDependency(path), DateTime.Now.AddMinutes(CachedPages), System.TimeSpan.Zero);                    
+                    HttpContext.Current.Cache.Insert(cacheKey, xd, new CacheDependency(path), DateTime.Now.AddMinutes(cacheMinutes), System.TimeSpan.Zero);                    
                 }
 
                 return xd;
