@@ -53,14 +53,14 @@ namespace Zenvizo.Data.Mapping
             {
                 // With no parameters, filling is handed to the builder's adapter for the target
                 // type.
-                var multiSettler = DataAdapterBuilder.GetAdapter(targetType);
+                var adapter = DataAdapterBuilder.GetAdapter(targetType);
                 if(this.row!=null)
                 {
-                    multiSettler.Fill(this.target, this.row);
+                    adapter.Fill(this.target, this.row);
                 }
                 else if (this.reader != null)
                 {
-                    multiSettler.Fill(this.target, this.reader, this.readerColumnNames);
+                    adapter.Fill(this.target, this.reader, this.readerColumnNames);
                 }
             }
             else
