@@ -39,7 +39,7 @@ namespace Zenvizo.DirectoryServices
                         var root = new DirectoryEntry(builder.ToString());
                         // Reading NativeObject binds now, so a bad path throws here instead of on
                         // first use, and only a bound root is kept.
-                        var x = root.NativeObject;
+                        var nativeObject = root.NativeObject;
                         domainRoot = root;
                     }
                 }
@@ -56,7 +56,7 @@ namespace Zenvizo.DirectoryServices
                     if (localRoot == null)
                     {
                         var root = new DirectoryEntry("WinNT://.");
-                        var x = root.NativeObject;
+                        var nativeObject = root.NativeObject;
                         localRoot = root;
                     }
                 }
@@ -72,7 +72,7 @@ namespace Zenvizo.DirectoryServices
         {
             using (DirectoryEntry entry = new DirectoryEntry(GetDomainRoot().Path, username, password, AuthenticationTypes.Secure))
             {
-                var x = entry.NativeObject;
+                var nativeObject = entry.NativeObject;
             }
         }
 
@@ -84,12 +84,10 @@ namespace Zenvizo.DirectoryServices
         {
             using (DirectoryEntry entry = new DirectoryEntry("WinNT://" + Environment.MachineName, username, password))
             {
-                DirectoryEntry de;
                 entry.Children.SchemaFilter.Clear();
                 entry.Children.SchemaFilter.Add("User");
                 foreach (DirectoryEntry dirEntry in entry.Children)
                 {
-                    de = dirEntry;
                     break;
                 }
             }
