@@ -77,9 +77,9 @@ namespace Zenvizo.UnifiedLoggingService
             }
             
             // Opens in append mode and creates the file if it is missing.
-            using (StreamWriter sr = new StreamWriter(fName, true))
+            using (StreamWriter writer = new StreamWriter(fName, true))
             {
-                sr.Write(builder.ToString());
+                writer.Write(builder.ToString());
             }
         }
 

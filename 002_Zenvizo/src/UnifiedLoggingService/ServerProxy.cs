@@ -67,7 +67,6 @@ namespace Zenvizo.UnifiedLoggingService
                             ChannelServices.RegisterChannel(channel);
                         }
 
-                        instance = null;
                         // GetObject only creates a proxy; nothing contacts the server here, so
                         // connection failures surface on the first call.
                         instance = (ILoggingServer)Activator.GetObject(typeof(ILoggingServer), frameworkConfiguration.Log.Location);
