@@ -115,13 +115,13 @@ namespace Zenvizo.Portal.UI.Configuration
             HttpRequest request = HttpContext.Current.Request;
             // Three candidates in priority order: the configured templates folder, then the brand
             // theme folder, then the built-in default folder.
-            string physicalPathOfEnrightments = request.MapPath(ApplicationPath + "/" + TemplatesDirectory + "/" + name);
+            string physicalConfiguredPath = request.MapPath(ApplicationPath + "/" + TemplatesDirectory + "/" + name);
             // The brand folder comes from the site configuration, so it changes with the
             // configured brand, e.g. library/themes/brand/{Brand}/page.home.xslt.
             string physicalPath = request.MapPath(ApplicationPath + @"/library/themes/brand/" + SiteConfiguration.Brand + @"/" + name);
             string physicalDefaultPath = request.MapPath(ApplicationPath + @"/" + defaultTemplatesDirectory + "/" + name);
 
-            if (File.Exists(physicalPathOfEnrightments)) return physicalPathOfEnrightments;
+            if (File.Exists(physicalConfiguredPath)) return physicalConfiguredPath;
             else if (File.Exists(physicalPath)) return physicalPath;
 
             else return physicalDefaultPath;
