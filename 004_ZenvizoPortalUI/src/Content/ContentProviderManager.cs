@@ -105,7 +105,6 @@ namespace Zenvizo.Portal.UI.Content
 			}
 			foreach (string protocol in providersToRemove)
 			{
-				IContentProvider provider = providers[protocol];
 				xi = xp.Select("/content/register[@protocol='" + protocol + "']");
 				if (!xi.MoveNext())
 					this.providers.Remove(protocol);
@@ -134,12 +133,12 @@ namespace Zenvizo.Portal.UI.Content
 						Logger.Trace("ContentProviderManager", Zenvizo.UnifiedLoggingService.EventLevel.Error, "Invalid protocol : \"" + type + "\" must implement IContentProvider interface.");
 						throw new Exception("Invalid protocol : \"" + type + "\" must implement IContentProvider interface.");
 					}
-					Assembly ourAssemby = Assembly.GetAssembly(assemblyType);
-					object o = ourAssemby.CreateInstance(type);
+					Assembly providerAssembly = Assembly.GetAssembly(assemblyType);
+					object o = providerAssembly.CreateInstance(type);
 					if (o == null)
 					{
-						Logger.Trace("ContentProviderManager", Zenvizo.UnifiedLoggingService.EventLevel.Error, "Unable to create instance : type is " + assemblyType + " and assembly is " + ourAssemby.FullName);
-						throw new Exception("Unable to create instance : type is " + assemblyType + " and assembly is " + ourAssemby.FullName);
+						Logger.Trace("ContentProviderManager", Zenvizo.UnifiedLoggingService.EventLevel.Error, "Unable to create instance : type is " + assemblyType + " and assembly is " + providerAssembly.FullName);
+						throw new Exception("Unable to create instance : type is " + assemblyType + " and assembly is " + providerAssembly.FullName);
 					}
 					IContentProvider cProvider = (IContentProvider)o;
 					if (currentProvider == null)
@@ -152,8 +151,7 @@ namespace Zenvizo.Portal.UI.Content
 		public XmlReader GetContentXml(string contentPath)
 		{
 			UpdateProviderCollection();
-			string key = contentPath;
-			string[] keys = key.Split(':');
+			string[] keys = contentPath.Split(':');
 			if (keys.Length < 2)
 			{
 				Logger.Trace("ContentProviderManager", Zenvizo.UnifiedLoggingService.EventLevel.Error, "Invalid content key \"" + contentPath + "\".");
@@ -202,8 +200,7 @@ namespace Zenvizo.Portal.UI.Content
 		public byte[] GetMedia(string contentPath)
 		{
 			UpdateProviderCollection();
-			string key = contentPath;
-			string[] keys = key.Split(':');
+			string[] keys = contentPath.Split(':');
 			if (keys.Length < 2)
 			{
 				Logger.Trace("ContentProviderManager", Zenvizo.UnifiedLoggingService.EventLevel.Error, "Invalid content key \"" + contentPath + "\".");

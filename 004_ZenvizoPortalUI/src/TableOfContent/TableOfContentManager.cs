@@ -57,10 +57,10 @@ namespace Zenvizo.Portal.UI.TableOfContent
 					throw new Exception("Invalid Table Of Content type : \"" + type + "\".");
 				if (assemblyType.GetInterface(typeof(ITableOfContents).ToString()) == null)
 					throw new Exception("Invalid Table Of Content : \"" + type + "\" must implement ITableOfContent interface.");
-				Assembly ourAssemby = Assembly.GetAssembly(assemblyType);
-				object o = ourAssemby.CreateInstance(type);
+				Assembly tableOfContentAssembly = Assembly.GetAssembly(assemblyType);
+				object o = tableOfContentAssembly.CreateInstance(type);
 				if (o == null)
-					throw new Exception("Unable to create instance : type is " + assemblyType + " and assembly is " + ourAssemby.FullName);
+					throw new Exception("Unable to create instance : type is " + assemblyType + " and assembly is " + tableOfContentAssembly.FullName);
 				this.tableOfContent = (ITableOfContents)o;
 			}
 			else
