@@ -26,7 +26,7 @@ namespace Zenvizo.Portal.UI.Configuration {
 		/// </summary>
 		public string GetNewUri(string oldUri) {
 			if (reader != null) {
-				XmlDocument doc = (XmlDocument)reader.Document;
+				XmlDocument doc = reader.Document;
 				XPathNavigator nav = doc.CreateNavigator();
 				XPathNodeIterator redirects = nav.Select("/configuration/redirect");
 				while (redirects.MoveNext()) {

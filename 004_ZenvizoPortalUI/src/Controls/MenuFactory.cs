@@ -139,8 +139,7 @@ namespace Zenvizo.Portal.UI.Controls
             List<XslTransformReader.TransformParameter> parameters = new List<XslTransformReader.TransformParameter>();
             parameters.Add(new XslTransformReader.TransformParameter("location", GlobalConfiguration.SiteConfiguration.ToolBarLocation));
             // The toolbar transform runs on the reordered XML built above in sb.
-            System.Web.UI.Control c = CreateXmlMenu(@"master.toc.toolbar.xslt", GlobalConfiguration.SiteConfiguration.ToolbarGroup, parameters, sb.ToString()); 
-            return c;
+            return CreateXmlMenu(@"master.toc.toolbar.xslt", GlobalConfiguration.SiteConfiguration.ToolbarGroup, parameters, sb.ToString());
         }
 
         private System.Web.UI.Control CreateXmlNavigationMenu()
