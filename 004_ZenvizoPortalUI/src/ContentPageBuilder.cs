@@ -228,10 +228,10 @@ namespace Zenvizo.Portal.UI
 					component = result.Substring(startIndex);
 					component = component.Substring(0, component.IndexOf("</component>")) + "</component>";
 				}
-				XmlDocument xp = new XmlDocument();
-				xp.LoadXml(component);
+				XmlDocument componentXml = new XmlDocument();
+				componentXml.LoadXml(component);
 
-				XPathNodeIterator xpi = xp.CreateNavigator().Select("/component");
+				XPathNodeIterator xpi = componentXml.CreateNavigator().Select("/component");
 				xpi.MoveNext();
 				string value = xpi.Current.GetAttribute("cname", "");
 				// An unknown component name outputs nothing outside preview mode.
@@ -256,8 +256,7 @@ namespace Zenvizo.Portal.UI
 							{
 								try
 								{
-									object propertyValue = null;
-									propertyValue = Convert.ChangeType(propvalue, pInfo.PropertyType);
+									object propertyValue = Convert.ChangeType(propvalue, pInfo.PropertyType);
 									type.InvokeMember(name, BindingFlags.SetProperty, null, c, new object[] { propertyValue });
 								}
 								catch

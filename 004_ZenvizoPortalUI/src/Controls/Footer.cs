@@ -55,15 +55,11 @@ namespace Zenvizo.Portal.UI.Controls {
 		protected override void CreateChildControls() {
 			base.CreateChildControls();
 
-			// This value is not used in this method; the rating section reads the print parameter
-			// again in LoadSection.
-			bool printFormat = Request[GlobalConfiguration.ContentManagementPrintParameter] == "1";
-
 			// software compliant with old versions may have not specified a page layout template, use the "default" one
-			string noScriptPageLayout = "";
+			string pageLayout = "";
 			// The layout comes out of PreparePageLayout as an XML fragment, which is why the
 			// reader is created below in fragment mode.
-			PageLayoutHelper.PreparePageLayout(PageLayoutHelper.CreatePageLayoutConfiguration(), "default", out noScriptPageLayout);
+			PageLayoutHelper.PreparePageLayout(PageLayoutHelper.CreatePageLayoutConfiguration(), "default", out pageLayout);
 
 			// Output starts only after the end tag that follows the content section. For example,
 			// with a self-closing content section and a parent end tag next, output begins after
@@ -71,7 +67,7 @@ namespace Zenvizo.Portal.UI.Controls {
 			bool processingSections = false; // processing section=footer phase
 			bool processingSectionsPassedContent = false; // processing sections after section=content
 
-			XmlTextReader templateReader = new XmlTextReader(noScriptPageLayout, XmlNodeType.Element, null);
+			XmlTextReader templateReader = new XmlTextReader(pageLayout, XmlNodeType.Element, null);
 			while (templateReader.Read()) {
 				switch (templateReader.NodeType) {
 				case XmlNodeType.Element:
