@@ -167,6 +167,13 @@ namespace Zenvizo.Tests
         [Fact]
         public void LayoutTextAndAttributesStayEscaped()
         {
+            // In a domain of its own: System.Web's encoder puts the web configuration in place of
+            // the domain's, which would hide the tests' connection strings from the tests after it.
+            Assert.Equal("<a title=\"&quot;x&quot; &amp; y\">|1 &lt; 2 &amp; &lt;b&gt;", TestDomain.Run("<configuration/>", RebuildLayoutElement));
+        }
+
+        private static void RebuildLayoutElement()
+        {
             System.Web.UI.Control parent = new System.Web.UI.Control();
             using (System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(new StringReader("<a title=\"&quot;x&quot; &amp; y\">1 &lt; 2 &amp; &lt;b&gt;</a>")))
             {
@@ -175,8 +182,7 @@ namespace Zenvizo.Tests
                 reader.Read();
                 PageLayoutHelper.AddTextElement(reader, parent);
             }
-            Assert.Equal("<a title=\"&quot;x&quot; &amp; y\">", ((System.Web.UI.WebControls.Literal)parent.Controls[0]).Text);
-            Assert.Equal("1 &lt; 2 &amp; &lt;b&gt;", ((System.Web.UI.WebControls.Literal)parent.Controls[1]).Text);
+            TestDomain.Return(((System.Web.UI.WebControls.Literal)parent.Controls[0]).Text + "|" + ((System.Web.UI.WebControls.Literal)parent.Controls[1]).Text);
         }
     }
 }
