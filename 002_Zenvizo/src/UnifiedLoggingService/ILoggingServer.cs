@@ -24,6 +24,6 @@ namespace Zenvizo.UnifiedLoggingService
         /// The caller sends its time as DateTime ticks.
         /// </summary>
         long Ping(long dateTimeTicks);
-        void Add(string fullFileName, Event[] lines);
+        void Add(string fullFileName, Event[] events);
     }
 }
